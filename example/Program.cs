@@ -108,7 +108,7 @@ public static class Game
                 ball.gameObject.SendMessage("OnTriggerEnter2D", target);
                 break;
             case "fall" when player != null:
-                player.transform.position = new Vector3(0, -11, 0);
+                player.transform.position = new Vector3(player.transform.position.x, -11, 0);
                 break;
             case "wait":
                 return wait(value);
@@ -138,7 +138,8 @@ public static class Game
         }
         foreach (fireball ball in Object.FindObjectsOfType<fireball>())
         {
-            text += $"\nfireball of player {ball.owner.gameObject.name} velocity {xy(ball.GetComponent<Rigidbody2D>().velocity.x, 0)}";
+            Vector2 velocity = ball.GetComponent<Rigidbody2D>().velocity;
+            text += $"\nfireball of player {ball.owner.gameObject.name} velocity {xy(velocity.x, velocity.y)}";
         }
         return text + (GameObject.Find("death effect") != null ? "\ndeath effect" : "");
     }
