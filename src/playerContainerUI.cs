@@ -27,6 +27,6 @@ public class playerContainerUI : MonoBehaviour
     {
         // A fill of 1 means full health; max_hp of 0 would divide by zero and give NaN or
         // infinity.
-        health_bar_fill.fillAmount = (float)cur_hp/ (float)max_hp;
+        health_bar_fill.fillAmount = (float)cur_hp / max_hp;
     }
 }
