@@ -133,8 +133,7 @@ public class playerControler : MonoBehaviour
         cur_attacker = attaker;    
 
         cur_hp -= damage;
-        // Health is not clamped, so it may go negative and the bar fill below zero before respawn
-        // resets it.
+        // Health is not clamped, so it may go negative until respawn resets it.
         if(cur_hp <= 0)
         {
             playerManager.instance.on_player_die(this, cur_attacker);
